@@ -1,0 +1,17 @@
+using LiteNetLib.Utils;
+using NetworkShared;
+
+namespace Networkshared.Packets.ClientServer {
+    /// <summary>
+    /// Carries no payload. The type byte alone is the whole request.
+    /// </summary>
+    public struct Net_EquipmentStatusRequest : INetPacket {
+        public PacketType Type => PacketType.EquipmentStatusRequest;
+
+        public void Deserialize(NetDataReader reader) { }
+        
+        public void Serialize(NetDataWriter writer) {
+            writer.Put((byte)Type);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using LiteNetLib.Utils;
+using NetworkShared;
+
+namespace Networkshared.Packets.ClientServer {
+    /// <summary>
+    /// Carries no payload. The type byte alone is the whole request.
+    /// </summary>
+    public struct Net_SceneCreatureStatusRequest : INetPacket {
+        public PacketType Type => PacketType.SceneCreatureStatusRequest;
+        public void Deserialize(NetDataReader reader) { }
+        
+        public void Serialize(NetDataWriter writer) {
+            writer.Put((byte)Type);
+        }
+    }
+}

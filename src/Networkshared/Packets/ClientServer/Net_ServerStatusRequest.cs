@@ -1,0 +1,17 @@
+using LiteNetLib.Utils;
+using NetworkShared;
+
+namespace Networkshared.Packets.ClientServer {
+    /// <summary>
+    /// Carries no payload. The type byte alone is the whole request.
+    /// </summary>
+    public struct Net_ServerStatusRequest : INetPacket {
+        public PacketType Type => PacketType.ServerStatusRequest;
+
+        public void Deserialize(NetDataReader reader) { }
+        
+        public void Serialize(NetDataWriter writer) {
+            writer.Put((byte)Type);
+        }
+    }
+}
