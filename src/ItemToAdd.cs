@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Networkshared.Enum;
 using Networkshared.Packets.ClientServer;
 using UnityEngine;
 
@@ -100,7 +99,7 @@ public class ItemToAdd : MonoBehaviour
             
             // verificar si tiene el equipable equipado en su correspondiente slot y no tiene el container item equipado
             if (EquipmentManager.Instance.currentEquipment[(int)equipmentItem.EquipmentSlot] != null &&
-                EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container] == null)
+                EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container] == null)
             {
                 string debugText = "El Item: " + inventoryItem?.Name + ", es" +
                                    " equipable pero ya tienes " + EquipmentManager.Instance
@@ -113,11 +112,11 @@ public class ItemToAdd : MonoBehaviour
             
             // verificar si tiene el equipable equipado en su correspondiente slot y SI tiene el container item equipado
             if (EquipmentManager.Instance.currentEquipment[(int)equipmentItem.EquipmentSlot] != null &&
-                EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container] != null)
+                EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container] != null)
             {
-                Debug.LogWarning($"Se supone que tiene bp: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container]}, id: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].ID}, name: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container]}.");
-                string bpId = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].ID;
-                string bpName = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].Name;
+                Debug.LogWarning($"Se supone que tiene bp: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container]}, id: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].ID}, name: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container]}.");
+                string bpId = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].ID;
+                string bpName = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].Name;
 
                 if (ContainerManager.Instance.HasSpaceForItem(bpId, inventoryItem, quantityToAdd))
                 {
@@ -143,7 +142,7 @@ public class ItemToAdd : MonoBehaviour
         }
         
         // (no es equipable) verificar si tiene el item contenedor equipado:
-        if (EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container] == null)
+        if (EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container] == null)
         {
             string debug = $"El Item: {inventoryItem}, se puede recoger pero NO tienes item contenedor.";
             Debug.LogWarning(debug);
@@ -151,9 +150,9 @@ public class ItemToAdd : MonoBehaviour
             return;
         }
         
-        Debug.LogWarning($"Se supone que tiene bp: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container]}, id: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].ID}, name: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container]}.");
-        string bpItemId = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].ID;
-        string bpItemName = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlots.Container].Name;
+        Debug.LogWarning($"Se supone que tiene bp: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container]}, id: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].ID}, name: {EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container]}.");
+        string bpItemId = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].ID;
+        string bpItemName = EquipmentManager.Instance.currentEquipment[(int)EquipmentSlot.Container].Name;
 
         // When the backpack has no room, this path returns without any message to the player,
         // unlike the equipment path above.

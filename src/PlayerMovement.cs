@@ -246,10 +246,10 @@ public class PlayerMovement : MonoBehaviour
             return;
         Singleton<UIManager>.Instance.UpdatePlayerSpeed(moveSpeed);
     }
-    public void SetSpeed(float moveSpeed, float turnSpeed)
+    public void SetSpeed(float moveSpeed, float? turnSpeed = null)
     {
         this.moveSpeed = moveSpeed;
-        this.turnSpeed = turnSpeed;
+        this.turnSpeed = turnSpeed ?? this.turnSpeed;
         UpdatePanelPlayerSpeed(moveSpeed);
     }
     public void IncreaseSpeed(float moveSpeed)

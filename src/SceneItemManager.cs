@@ -1,4 +1,3 @@
-using Assets.HeroEditor.Common.CommonScripts;
 using Renredor.Client;
 using Renredor.Client.PacketHandlers;
 using LiteNetLib;

@@ -1,4 +1,3 @@
-using Renredor.Client.Managers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -6,7 +5,7 @@ public class StartGame : MonoBehaviour
 {
     public void StartGameButton()
     {
-        SceneManager.LoadScene("MainScene");
+        SceneManager.LoadScene("01_Main");
     }
 
     public void ShowLoginPanelAndCloseOthers()

@@ -1,7 +1,6 @@
 using Networkshared.Packets.ServerClient;
 using UnityEngine;
 using TMPro;
-using static Renredor.Main.NetPlayerSpawner;
 using UnityEngine.SceneManagement;
 
 namespace Renredor.Main

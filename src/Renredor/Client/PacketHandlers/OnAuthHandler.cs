@@ -19,6 +19,7 @@ namespace Renredor.Client.PacketHandlers
         public void Handle(INetPacket iNetPacket, int connectionId)
         {
             var OnAuthPacket = (Net_OnAuth)iNetPacket;
+            NetworkClient.Instance.LocalPlayerId = OnAuthPacket.PlayerId;
             // LoadScene takes effect on a later frame, so subscribers still run within the current
             // scene.
             SceneManager.LoadScene("01_Characters");

@@ -1,0 +1,7 @@
+namespace NetworkShared
+{
+    public interface IPacketHandler
+    {
+        void Handle(INetPacket packet, int connectionId);
+    }
+}
