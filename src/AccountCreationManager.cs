@@ -49,6 +49,8 @@ public class AccountCreationManager : MonoBehaviour
         nameInputField.onValueChanged.AddListener(OnNameValueChanged);
         emailInputField.onValueChanged.AddListener(OnEmailValueChanged);
         passwordInputField.onValueChanged.AddListener(OnPasswordValueChanged);
+        PasswordVisibilityToggle.AddTo(passwordInputField);
+        PasswordLengthCounter.AddTo(passwordInputField, minPasswordLength);
 
 
         if (createButton != null)

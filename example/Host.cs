@@ -1,0 +1,230 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Renredor.Example
+{
+    /// <summary>
+    /// Does Unity's part: registers the scene builders, runs frames and turns typed commands into
+    /// input. Tests drive the same class.
+    /// </summary>
+    public class Host
+    {
+        public const float FrameTime = 1f / 60f;
+
+        private readonly int _frameMilliseconds;
+
+        public bool Running { get; private set; } = true;
+
+        public Host(string serverHost, int serverPort, int frameMilliseconds)
+        {
+            _frameMilliseconds = frameMilliseconds;
+            EngineHost.Reset();
+            Scenes.Register(serverHost, serverPort);
+            EngineHost.QuitRequested += OnQuitRequested;
+            EngineHost.LoadFirstScene(Scenes.Login);
+        }
+
+        private void OnQuitRequested()
+        {
+            Running = false;
+            EngineHost.QuitRequested -= OnQuitRequested;
+        }
+
+        public void Step()
+        {
+            EngineHost.Step(FrameTime);
+            if (_frameMilliseconds > 0)
+            {
+                Thread.Sleep(_frameMilliseconds);
+            }
+        }
+
+        public void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+            for (int i = 0; i < frames && Running; i++)
+            {
+                Step();
+            }
+        }
+
+        /// <summary>
+        /// Runs one command line and returns what it prints.
+        /// </summary>
+        public string Execute(string line)
+        {
+            string trimmed = line.TrimStart();
+            int space = trimmed.IndexOf(' ');
+            string command = space < 0 ? trimmed.Trim() : trimmed.Substring(0, space);
+            string rest = space < 0 ? "" : trimmed.Substring(space + 1);
+            try
+            {
+                switch (command)
+                {
+                    case "":
+                        return "";
+                    case "show":
+                        return Show();
+                    case "click":
+                        EngineHost.Click(FindOrThrow(rest.Trim()));
+                        Step();
+                        return "";
+                    case "type":
+                        int pathEnd = rest.IndexOf(' ');
+                        string path = pathEnd < 0 ? rest : rest.Substring(0, pathEnd);
+                        EngineHost.Type(FindOrThrow(path), pathEnd < 0 ? "" : rest.Substring(pathEnd + 1));
+                        Step();
+                        return "";
+                    case "key":
+                        Press((KeyCode)Enum.Parse(typeof(KeyCode), rest.Trim(), true));
+                        return "";
+                    case "hold":
+                        string[] hold = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        Input.SetAxis(hold[0], Number(hold[1]));
+                        Wait(Number(hold[2]));
+                        Input.SetAxis(hold[0], 0f);
+                        Step();
+                        return "";
+                    case "mouse":
+                        string[] mouse = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        Input.SetMousePosition(new Vector3(Number(mouse[0]), Number(mouse[1]), 0f));
+                        Step();
+                        return "";
+                    case "click-mouse":
+                        Input.SetMouseButton(0, true);
+                        Step();
+                        Input.SetMouseButton(0, false);
+                        Step();
+                        return "";
+                    case "wait":
+                        Wait(Number(rest.Trim()));
+                        return "";
+                    case "quit":
+                        Running = false;
+                        return "";
+                    default:
+                        return $"unknown command: {command}\n";
+                }
+            }
+            catch (Exception exception) when (exception is ArgumentException || exception is FormatException || exception is IndexOutOfRangeException)
+            {
+                return $"error: {exception.Message}\n";
+            }
+        }
+
+        public void Press(KeyCode key, KeyCode held = KeyCode.None)
+        {
+            Input.SetKey(held, true);
+            Input.SetKey(key, true);
+            Step();
+            Input.SetKey(key, false);
+            Input.SetKey(held, false);
+            Step();
+        }
+
+        private static float Number(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The object at a path such as "Canvas/Login/Username", among the active ones.
+        /// </summary>
+        public GameObject Find(string path)
+        {
+            string[] parts = path.Split('/', 2);
+            foreach (GameObject root in EngineHost.SceneRoots.Where(root => root != null && root.activeInHierarchy && root.name == parts[0]))
+            {
+                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (found != null && found.gameObject.activeInHierarchy)
+                {
+                    return found.gameObject;
+                }
+            }
+            return null;
+        }
+
+        private GameObject FindOrThrow(string path)
+        {
+            return Find(path) ?? throw new ArgumentException($"no active object at {path}");
+        }
+
+        /// <summary>
+        /// Every active object with its text, value, interactable flag and position; objects
+        /// outside the canvas also get their screen point, to aim the mouse at them.
+        /// </summary>
+        public string Show()
+        {
+            var output = new StringBuilder();
+            foreach (GameObject root in EngineHost.SceneRoots.ToList())
+            {
+                if (root != null && root.activeInHierarchy)
+                {
+                    Describe(root.transform, root.name, output);
+                }
+            }
+            return output.ToString();
+        }
+
+        private static void Describe(Transform node, string path, StringBuilder output)
+        {
+            output.Append(path);
+            GameObject go = node.gameObject;
+            var input = go.GetComponent<TMP_InputField>();
+            var text = go.GetComponent<TMP_Text>();
+            if (input != null)
+            {
+                output.Append($" text=\"{input.text}\"");
+            }
+            else if (text != null && text.enabled)
+            {
+                output.Append($" text=\"{text.text}\"");
+            }
+            var slider = go.GetComponent<Slider>();
+            if (slider != null)
+            {
+                output.Append($" value={slider.value.ToString(CultureInfo.InvariantCulture)}/{slider.maxValue.ToString(CultureInfo.InvariantCulture)}");
+            }
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                output.Append($" on={toggle.isOn}");
+            }
+            var selectable = go.GetComponent<Selectable>();
+            if (selectable != null)
+            {
+                output.Append($" interactable={selectable.interactable}");
+            }
+            if (!(node is RectTransform))
+            {
+                Vector3 position = node.position;
+                output.Append(FormattableString.Invariant($" pos=({position.x:0.##}, {position.y:0.##}, {position.z:0.##})"));
+                Camera camera = Camera.main;
+                if (camera != null && go.GetComponent<Collider>() != null)
+                {
+                    Vector3 screen = camera.WorldToScreenPoint(position);
+                    if (screen.z > 0f)
+                    {
+                        output.Append(FormattableString.Invariant($" screen=({screen.x:0}, {screen.y:0})"));
+                    }
+                }
+            }
+            output.Append('\n');
+
+            for (int i = 0; i < node.childCount; i++)
+            {
+                Transform child = node.GetChild(i);
+                if (child.gameObject.activeSelf)
+                {
+                    Describe(child, path + "/" + child.name, output);
+                }
+            }
+        }
+    }
+}
