@@ -220,7 +220,7 @@ public class SceneItemManager : MonoBehaviour
                 weaponItem.DamageModifier = (item.Item as WeaponItem)?.DamageModifier ?? -1;
                 // The slot defaults to the enum member with value 2, and WeaponType defaults to
                 // the member with value 0.
-                weaponItem.EquipmentSlot = (EquipmentSlot)((item.Item as WeaponItem)?.EquipmentSlot ?? 2);
+                weaponItem.EquipmentSlot = (EquipmentSlot)((item.Item as WeaponItem)?.EquipmentSlot ?? EquipmentSlot.Weapon);
                 weaponItem.Damage = (item.Item as WeaponItem)?.Damage ?? -1;
                 weaponItem.WeaponType = (WeaponType)((item.Item as WeaponItem)?.WeaponType ?? 0);
                 weaponItem.ProjectilePrefab = Resources.Load<Projectile>((item.Item as WeaponItem).ProjectilePrefab?.name);
@@ -255,7 +255,7 @@ public class SceneItemManager : MonoBehaviour
                 // The damage modifier is read through EquipmentItem, not BootsItem, so any
                 // EquipmentItem subtype supplies it.
                 bootItem.DamageModifier = (item.Item as EquipmentItem)?.DamageModifier ?? -1;
-                bootItem.EquipmentSlot = (EquipmentSlot)((item.Item as BootsItem)?.EquipmentSlot ?? 2);
+                bootItem.EquipmentSlot = (EquipmentSlot)((item.Item as BootsItem)?.EquipmentSlot ?? EquipmentSlot.Weapon);
                 bootItem.Speed = (item.Item as BootsItem)?.Speed ?? -1;
                 inventoryItem = bootItem;
 
@@ -278,7 +278,7 @@ public class SceneItemManager : MonoBehaviour
                 containerItem.MaxAcumulable = item.Item.MaxAcumulable;
                 containerItem.ArmorModifier = (item.Item as ContainerItem)?.ArmorModifier ?? -1;
                 containerItem.DamageModifier = (item.Item as ContainerItem)?.DamageModifier ?? -1;
-                containerItem.EquipmentSlot = (EquipmentSlot)((item.Item as ContainerItem)?.EquipmentSlot ?? 2);
+                containerItem.EquipmentSlot = (EquipmentSlot)((item.Item as ContainerItem)?.EquipmentSlot ?? EquipmentSlot.Weapon);
                 containerItem.SlotQuantity = (item.Item as ContainerItem)?.SlotQuantity ?? -1;
                 // When no item array arrives, one is allocated with SlotQuantity empty slots. For
                 // example, a SlotQuantity of 4 gives four null entries.
@@ -321,7 +321,7 @@ public class SceneItemManager : MonoBehaviour
                 armorItem.ArmorModifier = (item.Item as EquipmentItem)?.ArmorModifier ?? -1;
                 armorItem.DamageModifier = (item.Item as EquipmentItem)?.DamageModifier ?? -1;
                 // Slot 2 is the default when the incoming item is not an EquipmentItem.
-                armorItem.EquipmentSlot = (EquipmentSlot)((item.Item as EquipmentItem)?.EquipmentSlot ?? 2);
+                armorItem.EquipmentSlot = (EquipmentSlot)((item.Item as EquipmentItem)?.EquipmentSlot ?? EquipmentSlot.Weapon);
                 inventoryItem = armorItem;
 
                 // This case also matches by Name, and it searches the swords list even for armour,

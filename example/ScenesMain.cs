@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Renredor.Example
+{
+    public static partial class Scenes
+    {
+        private static void BuildMain()
+        {
+            BuildCommon();
+        }
+    }
+}
