@@ -77,7 +77,7 @@ namespace Renredor.Example
             Ui.Set(accountManager, "emailInputField", email);
             Ui.Set(accountManager, "passwordInputField", password);
             Ui.Set(accountManager, "createButton", create);
-            Ui.Set(accountManager, "_createButtonText", create.GetComponentInChildren<TextMeshProUGUI>());
+            Ui.Set(accountManager, "_createButtonText", create.GetComponentInChildren<TextMeshProUGUI>(true));
             Ui.Set(accountManager, "_loadingUI", Ui.Text(account, "Loading", "Creating account...", false).gameObject);
             Ui.Set(accountManager, "errorMessage", Ui.Text(account, "Error", "", false));
             account.gameObject.AddComponent<TabInputField>().inputFields.AddRange(new[] { name, email, password });

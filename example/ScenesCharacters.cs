@@ -54,7 +54,7 @@ namespace Renredor.Example
             Ui.Set(creationManager, "nameInputField", name);
             Ui.Set(creationManager, "genderToggleGroup", group);
             Ui.Set(creationManager, "createButton", create);
-            Ui.Set(creationManager, "_createButtonText", create.GetComponentInChildren<TextMeshProUGUI>());
+            Ui.Set(creationManager, "_createButtonText", create.GetComponentInChildren<TextMeshProUGUI>(true));
             Ui.Set(creationManager, "_loadingUI", Ui.Text(creation.transform, "Loading", "Creating character...", false).gameObject);
             Ui.Set(creationManager, "errorMessage", Ui.Text(creation.transform, "Error", "", false));
             Ui.Button(creation.transform, "Back - Button", "Back", creationManager.CharacterList);
