@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Renredor.Example
+{
+    public static partial class Scenes
+    {
+        private static void BuildGround()
+        {
+        }
+    }
+}
