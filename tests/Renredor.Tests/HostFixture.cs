@@ -93,5 +93,28 @@ namespace Renredor.Tests
             Run("click Canvas/Login/CreateAccount/Create - Button");
             WaitForScene(Scenes.Characters);
         }
+
+        /// <summary>
+        /// Creates a character through the form of 01_Characters and waits for its row.
+        /// </summary>
+        protected void CreateCharacter(string name, string gender)
+        {
+            Run("click Canvas/Characters/Create - Button");
+            Run($"type Canvas/CreateCharacter/Name {name}");
+            Run($"click Canvas/CreateCharacter/Gender/{gender}");
+            Run("click Canvas/CreateCharacter/Create - Button");
+            WaitUntil(() => Find($"Canvas/Characters/Rows/{name}") != null, what: "the row of " + name);
+        }
+
+        /// <summary>
+        /// From a new account to the map with one new character.
+        /// </summary>
+        protected void EnterMap(string account, string character, string gender = "Male")
+        {
+            CreateAccount(account, account.Replace(" ", "") + "@example.com", "secret123");
+            CreateCharacter(character, gender);
+            Run($"click Canvas/Characters/Rows/{character}");
+            WaitUntil(() => Find("Players/" + gender + "Player(Clone)") != null, what: "the local character");
+        }
     }
 }
