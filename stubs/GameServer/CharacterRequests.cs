@@ -121,41 +121,57 @@ namespace Renredor.GameServer
         /// </summary>
         private void Damage(Session s, Net_DamageRequest p)
         {
-            if (InGame(s, "DamageRequest") == null || p.DamageAmount < 0)
+            CharacterState attacker = InGame(s, "DamageRequest");
+            if (attacker == null || p.DamageAmount < 0)
             {
                 return;
             }
-            Health health;
-            if (p.EntityType == EntityType.Creature && _world.FindCreature(p.CharacterId) is SceneCreatureState creature)
+            SceneCreatureState creature = p.EntityType == EntityType.Creature ? _world.FindCreature(p.CharacterId) : null;
+            CharacterState target = p.EntityType == EntityType.Character ? _world.FindCharacter(p.CharacterId) : null;
+            Health health = creature?.Health ?? (target != null && target.IsOnline ? target.Health : null);
+            if (health == null || health.CurrentHealth <= 0)
             {
-                health = creature.Health;
-                if (health.CurrentHealth > 0 && health.CurrentHealth <= p.DamageAmount)
-                {
-                    creature.AnimationType = AnimationType.Dead;
-                    creature.DiedAt = _clock.Elapsed.TotalSeconds;
-                    Log($"{creature.Creature.Name} ({creature.Id}) was killed.");
-                }
-            }
-            else if (p.EntityType == EntityType.Character && _world.FindCharacter(p.CharacterId) is CharacterState target && target.IsOnline)
-            {
-                health = target.Health;
-                if (health.CurrentHealth > 0 && health.CurrentHealth <= p.DamageAmount)
-                {
-                    target.AnimationType = AnimationType.Dead;
-                    Log($"{target.Name} ({target.Id}) died.");
-                }
-            }
-            else
-            {
-                Log($"DamageRequest ignored: no {p.EntityType} {p.CharacterId} to damage.");
+                Log($"DamageRequest ignored: no live {p.EntityType} {p.CharacterId} in the game.");
                 return;
             }
-            if (health.CurrentHealth <= 0)
+            if (creature != null && !SpendMana(attacker))
             {
                 return;
             }
+
             health.CurrentHealth = Math.Max(0, health.CurrentHealth - p.DamageAmount);
+            if (health.CurrentHealth == 0 && creature != null)
+            {
+                creature.AnimationType = AnimationType.Dead;
+                creature.DiedAt = _clock.Elapsed.TotalSeconds;
+                Log($"{creature.Creature.Name} ({creature.Id}) was killed.");
+            }
+            else if (health.CurrentHealth == 0)
+            {
+                target.AnimationType = AnimationType.Dead;
+                Log($"{target.Name} ({target.Id}) died.");
+            }
             SendToPlayers(new Net_OnDamage { PlayerId = p.CharacterId, DamageAmount = p.DamageAmount, EntityType = p.EntityType, Health = World.Copy(health) });
+        }
+
+        /// <summary>
+        /// A hit with a mage weapon costs its ManaRequired (CharacterAttack checks the mana before
+        /// firing but never spends it); without enough mana the hit does not count.
+        /// </summary>
+        private bool SpendMana(CharacterState attacker)
+        {
+            if (attacker.Equipment[(int)EquipmentSlot.Weapon] is not WeaponItem weapon || weapon.WeaponType != WeaponType.Mage)
+            {
+                return true;
+            }
+            if (attacker.Mana.CurrentMana < weapon.ManaRequired)
+            {
+                Log($"{attacker.Name}'s hit ignored: {attacker.Mana.CurrentMana} mana, {weapon.Name} needs {weapon.ManaRequired}.");
+                return false;
+            }
+            attacker.Mana.CurrentMana -= weapon.ManaRequired;
+            SendToPlayers(new Net_OnCharacterMana { CharacterId = attacker.Id, Mana = new Mana(attacker.Mana.CurrentMana, attacker.Mana.MaxMana) });
+            return true;
         }
 
         /// <summary>

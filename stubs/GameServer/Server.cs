@@ -53,11 +53,10 @@ namespace Renredor.GameServer
                 throw new InvalidOperationException("The server is already running.");
             }
             IPAddress ip = ParseLoopback(address);
-            bool v6 = ip.AddressFamily == AddressFamily.InterNetworkV6;
 
             _world = new World();
-            _net = new NetManager(this) { IPv6Enabled = v6 };
-            if (!_net.Start(v6 ? IPAddress.Loopback : ip, v6 ? ip : IPAddress.IPv6Loopback, port))
+            _net = new NetManager(this) { IPv6Enabled = false };
+            if (!_net.Start(ip, IPAddress.IPv6Loopback, port))
             {
                 throw new InvalidOperationException($"Could not listen on {address}:{port}.");
             }
@@ -90,9 +89,10 @@ namespace Renredor.GameServer
             {
                 throw new ArgumentException($"'{address}' is not an IP address.");
             }
-            if (!IPAddress.IsLoopback(ip))
+            // LiteNetLib always opens its IPv4 socket, so an IPv6 address could not be the only one.
+            if (ip.AddressFamily != AddressFamily.InterNetwork || !IPAddress.IsLoopback(ip))
             {
-                throw new ArgumentException($"{address} is not a loopback address; the stand-in only listens on loopback.");
+                throw new ArgumentException($"{address} is not an IPv4 loopback address; the stand-in only listens on one, e.g. 127.0.0.1.");
             }
             return ip;
         }

@@ -15,7 +15,7 @@ namespace UnityEngine
 
         public Object()
         {
-            _instanceId = ++_nextInstanceId;
+            _instanceId = System.Threading.Interlocked.Increment(ref _nextInstanceId);
         }
 
         public string name
@@ -32,7 +32,7 @@ namespace UnityEngine
         internal Object CloneShallow()
         {
             Object copy = (Object)MemberwiseClone();
-            copy._instanceId = ++_nextInstanceId;
+            copy._instanceId = System.Threading.Interlocked.Increment(ref _nextInstanceId);
             return copy;
         }
 
