@@ -61,7 +61,7 @@ namespace Renredor.Example
 
             BuildItems(canvas, managers);
             BuildCreatures(canvas, managers);
-            BuildGround();
+            BuildGround(canvas, managers);
         }
 
         private static GameObject PlayerPrefab(string name)

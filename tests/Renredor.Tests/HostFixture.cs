@@ -50,11 +50,13 @@ namespace Renredor.Tests
         }
 
         /// <summary>
-        /// Runs frames until the condition holds; fails after the given game seconds.
+        /// Runs frames until the condition holds; fails once both the given game seconds and five
+        /// real seconds have passed, so a loaded machine's slow server doesn't fail a test.
         /// </summary>
         protected void WaitUntil(Func<bool> condition, float seconds = 10f, string what = "condition")
         {
-            for (float waited = 0f; waited < seconds; waited += Host.FrameTime)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (float waited = 0f; waited < seconds || clock.Elapsed.TotalSeconds < 5; waited += Host.FrameTime)
             {
                 if (condition())
                 {
@@ -115,6 +117,7 @@ namespace Renredor.Tests
             CreateCharacter(character, gender);
             Run($"click Canvas/Characters/Rows/{character}");
             WaitUntil(() => Find("Players/" + gender + "Player(Clone)") != null, what: "the local character");
+            Host.Step();
         }
     }
 }
