@@ -438,7 +438,7 @@ public class ContainerManager : MonoBehaviour
             equipmentItem = item;
         }
 
-        if (Singleton<EquipmentManager>.Instance.currentEquipment[indexEquipment] != null && equipmentItem != null)
+        if (equipmentItem != null && Singleton<EquipmentManager>.Instance.currentEquipment[indexEquipment] != null)
         {
             string messageErr = $"Ya tienes equipado {Singleton<EquipmentManager>.Instance.currentEquipment[indexEquipment].Name}, desquipalo para poder equipar.";
             Debug.LogError(messageErr);
