@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -134,20 +135,47 @@ namespace Renredor.Example
         }
 
         /// <summary>
-        /// The object at a path such as "Canvas/Login/Username", among the active ones.
+        /// The active object at a path such as "Canvas/Login/Username". Where several objects
+        /// share a name, the first whose path goes on is taken, and "Slot(Clone)[2]" picks the third.
         /// </summary>
         public GameObject Find(string path)
         {
-            string[] parts = path.Split('/', 2);
-            foreach (GameObject root in EngineHost.SceneRoots.Where(root => root != null && root.activeInHierarchy && root.name == parts[0]))
+            IEnumerable<Transform> roots = EngineHost.SceneRoots.Where(root => root != null).Select(root => root.transform);
+            return Find(roots, path.Split('/'), 0);
+        }
+
+        private static GameObject Find(IEnumerable<Transform> nodes, string[] parts, int depth)
+        {
+            string name = parts[depth];
+            int index = -1;
+            int bracket = name.LastIndexOf('[');
+            if (name.EndsWith("]") && bracket > 0 && int.TryParse(name.Substring(bracket + 1, name.Length - bracket - 2), out index))
             {
-                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                if (found != null && found.gameObject.activeInHierarchy)
+                name = name.Substring(0, bracket);
+            }
+
+            List<Transform> matches = nodes.Where(node => node.name == name && node.gameObject.activeInHierarchy).ToList();
+            if (index >= 0)
+            {
+                matches = index < matches.Count ? new List<Transform> { matches[index] } : new List<Transform>();
+            }
+            foreach (Transform match in matches)
+            {
+                GameObject found = depth == parts.Length - 1 ? match.gameObject : Find(Children(match), parts, depth + 1);
+                if (found != null)
                 {
-                    return found.gameObject;
+                    return found;
                 }
             }
             return null;
+        }
+
+        private static IEnumerable<Transform> Children(Transform node)
+        {
+            for (int i = 0; i < node.childCount; i++)
+            {
+                yield return node.GetChild(i);
+            }
         }
 
         private GameObject FindOrThrow(string path)
