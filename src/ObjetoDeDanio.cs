@@ -82,6 +82,11 @@ public class ObjetoDeDanio : MonoBehaviour
             Debug.Log("Solo quitamos sangre al local");
             return;
         }
+        // The repeat in Update reports the local character too, so death is checked here as well.
+        if (EquipmentManager.Instance.Character?.CharacterHealth.Death == true)
+        {
+            return;
+        }
         var message = new Networkshared.Packets.ClientServer.Net_DamageRequest
         {
             Id = _creatureId.GetCreatureId(),

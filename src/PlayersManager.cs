@@ -597,6 +597,7 @@ public class PlayersManager : MonoBehaviour
             Inventory.Instance.SetPlayer(character);
             ContainerManager.Instance.SetPlayer(character);
             EquipmentManager.Instance.SetPlayer(character);
+            Singleton<TargetManager>.Instance.SetPlayerReference(character.CharacterHealth);
             // Trigger box is 10 by 4 by 10 units, with its center raised 3 units inside an object
             // placed 1.5 above the character, so it spans roughly 2.5 to 6.5 units above the
             // character's origin.

@@ -116,8 +116,7 @@ namespace Renredor.Tests
             CreateAccount(account, account.Replace(" ", "") + "@example.com", "secret123");
             CreateCharacter(character, gender);
             Run($"click Canvas/Characters/Rows/{character}");
-            WaitUntil(() => Find("Players/" + gender + "Player(Clone)") != null, what: "the local character");
-            Host.Step();
+            WaitUntil(() => Find("Players/" + gender + "Player(Clone)") != null && Find("LoadingScreen") == null, what: "the local character");
         }
     }
 }
