@@ -224,6 +224,11 @@ namespace Renredor.Example
             {
                 output.Append($" on={toggle.isOn}");
             }
+            var canvas = go.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled)
+            {
+                output.Append(" canvas=off");
+            }
             var selectable = go.GetComponent<Selectable>();
             if (selectable != null)
             {
@@ -234,7 +239,7 @@ namespace Renredor.Example
                 Vector3 position = node.position;
                 output.Append(FormattableString.Invariant($" pos=({position.x:0.##}, {position.y:0.##}, {position.z:0.##})"));
                 Camera camera = Camera.main;
-                if (camera != null && go.GetComponent<Collider>() != null)
+                if (camera != null)
                 {
                     Vector3 screen = camera.WorldToScreenPoint(position);
                     if (screen.z > 0f)
