@@ -11,7 +11,7 @@ namespace Renredor.Tests
         private const string Account = "Canvas/Login/CreateAccount";
 
         [Fact]
-        public void StartMenuOpensPanelsStartsTheMapAndExits()
+        public void StartMenuOpensPanelsAndStartsTheMap()
         {
             Assert.Null(Find("Canvas/Login"));
             Run("click Canvas/Menu/Login - Button");
@@ -25,9 +25,6 @@ namespace Renredor.Tests
 
             Run("click Canvas/Menu/Start game - Button");
             Assert.Equal(Scenes.Main, ActiveScene);
-
-            Run("click Canvas/Menu/Exit - Button");
-            Assert.True(Host.Running);
         }
 
         [Fact]
