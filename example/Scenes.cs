@@ -80,7 +80,12 @@ namespace Renredor.Example
             Ui.Set(accountManager, "_createButtonText", create.GetComponentInChildren<TextMeshProUGUI>(true));
             Ui.Set(accountManager, "_loadingUI", Ui.Text(account, "Loading", "Creating account...", false).gameObject);
             Ui.Set(accountManager, "errorMessage", Ui.Text(account, "Error", "", false));
-            account.gameObject.AddComponent<TabInputField>().inputFields.AddRange(new[] { name, email, password });
+            var tab = account.gameObject.AddComponent<TabInputField>();
+            tab.inputFields.AddRange(new[] { name, email, password });
+            foreach (TMP_InputField field in tab.inputFields)
+            {
+                field.onSelect.AddListener(_ => tab.SetSelectedInput(field));
+            }
         }
     }
 }

@@ -92,6 +92,9 @@ namespace Renredor.Tests
             Assert.Equal("Password", EventSystem.current.currentSelectedGameObject.name);
             Host.Press(KeyCode.Tab, KeyCode.LeftShift);
             Assert.Equal("Email", EventSystem.current.currentSelectedGameObject.name);
+            Run($"click {Account}/Password");
+            Host.Press(KeyCode.Tab);
+            Assert.Equal("Name", EventSystem.current.currentSelectedGameObject.name);
         }
 
         [Fact]
