@@ -45,6 +45,7 @@ namespace Renredor.Example
             Ui.Set(mainUI, "_ExperienceButton", Ui.Button(canvas, "Experience - Button", "Experience"));
             var level = managers.AddComponent<LevelManager>();
             Ui.Button(canvas, "Leave - Button", "Leave", level.OnLogoutButtonClick);
+            Ui.Button(canvas, "Reset - Button", "Reset", level.ResetGame);
 
             managers.AddComponent<Inventory>();
             managers.AddComponent<EquipmentManager>();
