@@ -75,15 +75,8 @@ namespace Renredor.Example
             player.AddComponent<Rigidbody>().isKinematic = true;
             EngineHost.NewPrefab("Model", player);
 
-            GameObject bars = EngineHost.NewPrefab("Canvas", player);
-            bars.AddComponent<RectTransform>();
-            bars.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            bars.AddComponent<LookAtPlayerCamera>();
-            bars.transform.localPosition = new Vector3(0f, 2.5f, 0f);
-            GameObject nameBar = Ui.Node(bars.transform, "NameBar", typeof(NameBar));
-            TextMeshProUGUI username = Ui.Text(nameBar.transform, "Name");
-            HealthBar healthBar = Bar<HealthBar>(bars.transform, "HealthBar");
-            ManaBar manaBar = Bar<ManaBar>(bars.transform, "ManaBar");
+            TextMeshProUGUI username = OverheadCanvas(player, 2.5f, out HealthBar healthBar);
+            ManaBar manaBar = Bar<ManaBar>(healthBar.transform.parent, "ManaBar");
             manaBar.slider = manaBar.GetComponent<Slider>();
             manaBar.gradient = new Gradient();
             manaBar.fill = manaBar.transform.Find("Fill").GetComponent<Image>();
@@ -100,6 +93,21 @@ namespace Renredor.Example
             Ui.Set(attack, "projectileSpawnPositions", new[] { EngineHost.NewPrefab("ProjectileSpawn", player).transform });
             player.AddComponent<Character>();
             return player;
+        }
+
+        /// <summary>
+        /// A world-space canvas over its owner, facing the camera, with the health bar and the
+        /// name; returns the name's text.
+        /// </summary>
+        private static TextMeshProUGUI OverheadCanvas(GameObject owner, float height, out HealthBar healthBar)
+        {
+            GameObject bars = EngineHost.NewPrefab("Canvas", owner);
+            bars.AddComponent<RectTransform>();
+            bars.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+            bars.AddComponent<LookAtPlayerCamera>();
+            bars.transform.localPosition = new Vector3(0f, height, 0f);
+            healthBar = Bar<HealthBar>(bars.transform, "HealthBar");
+            return Ui.Text(Ui.Node(bars.transform, "NameBar", typeof(NameBar)).transform, "Name");
         }
 
         /// <summary>

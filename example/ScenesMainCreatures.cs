@@ -56,7 +56,7 @@ namespace Renredor.Example
             EngineHost.NewPrefab("ModelContainer", creature);
             GameObject targetFX = EngineHost.NewPrefab("TargetFX", creature);
             targetFX.SetActive(false);
-            TextMeshProUGUI name = OverheadCanvas(creature);
+            TextMeshProUGUI name = OverheadCanvas(creature, 3.5f, out _);
 
             creature.AddComponent<CreatureId>();
             Ui.Set(creature.AddComponent<CreatureName>(), "_name", name);
@@ -89,7 +89,7 @@ namespace Renredor.Example
             collider.center = new Vector3(0f, 1.5f, 0f);
             collider.size = new Vector3(1f, 3f, 1f);
             EngineHost.NewPrefab("ModelContainer", npc);
-            TextMeshProUGUI name = OverheadCanvas(npc);
+            TextMeshProUGUI name = OverheadCanvas(npc, 3.5f, out _);
 
             npc.AddComponent<NpcId>();
             Ui.Set(npc.AddComponent<NpcName>(), "_username", name);
@@ -97,20 +97,6 @@ namespace Renredor.Example
             npc.AddComponent<NpcAnimator>();
             npc.AddComponent<NpcMovement>();
             return npc;
-        }
-
-        /// <summary>
-        /// A world-space canvas facing the camera with the name and the health bar.
-        /// </summary>
-        private static TextMeshProUGUI OverheadCanvas(GameObject owner)
-        {
-            GameObject bars = EngineHost.NewPrefab("Canvas", owner);
-            bars.AddComponent<RectTransform>();
-            bars.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
-            bars.AddComponent<LookAtPlayerCamera>();
-            bars.transform.localPosition = new Vector3(0f, 3.5f, 0f);
-            Bar<HealthBar>(bars.transform, "HealthBar");
-            return Ui.Text(Ui.Node(bars.transform, "NameBar", typeof(NameBar)).transform, "Name");
         }
     }
 }
