@@ -159,6 +159,12 @@ namespace Renredor.Tests
             Host.Wait(0.5f);
             Assert.Equal("No hay espacio disponible.", Text("Canvas/Debug/Message"));
             Assert.NotNull(Ground("ManaPotion"));
+
+            // The other player logs out standing on the potions: its collider goes without a trigger exit.
+            _other.Dispose();
+            WaitUntil(() => Find("Players/FemalePlayer(Clone)") == null, what: "the other player to leave");
+            Host.Wait(0.2f);
+            Assert.DoesNotContain(Logs, log => log.Contains("Exception"));
         }
 
         [Fact]
