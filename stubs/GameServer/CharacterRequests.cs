@@ -1,4 +1,4 @@
-// Stand-in for the game server: what happens in the game map. Movement, rotation and animation are
+// Stand-in for the game server: what happens in the game map. A character's movement, rotation and animation are
 // passed on to the other players (a step too long is corrected instead), damage to creatures and
 // characters, experience, mana and health, and the creature and NPC lists.
 using System;
@@ -40,18 +40,8 @@ namespace Renredor.GameServer
         {
             CharacterState c = InGame(s, "MovementRequest");
             Position to = p.Position;
-            if (c == null || to == null)
+            if (c == null || to == null || p.EntityType != EntityType.Character)
             {
-                return;
-            }
-            if (p.EntityType != EntityType.Character)
-            {
-                Position at = p.EntityType == EntityType.Creature ? _world.FindCreature(p.Id)?.Position : _world.FindNpc(p.Id)?.Position;
-                if (at != null)
-                {
-                    (at.X, at.Y, at.Z) = (to.X, to.Y, to.Z);
-                    SendToPlayers(new Net_OnMovement { PlayerId = p.Id, EntityType = p.EntityType, Position = World.Copy(at) }, s);
-                }
                 return;
             }
 
@@ -70,48 +60,23 @@ namespace Renredor.GameServer
         private void Rotate(Session s, Net_RotationRequest p)
         {
             CharacterState c = InGame(s, "RotationRequest");
-            if (c == null || p.Rotation == null)
+            if (c == null || p.Rotation == null || p.EntityType != EntityType.Character)
             {
                 return;
             }
-            Rotation rotation = p.EntityType == EntityType.Character ? c.Rotation
-                : p.EntityType == EntityType.Creature ? _world.FindCreature(p.Id)?.Rotation
-                : _world.FindNpc(p.Id)?.Rotation;
-            if (rotation == null)
-            {
-                return;
-            }
-            (rotation.X, rotation.Y, rotation.Z) = (p.Rotation.X, p.Rotation.Y, p.Rotation.Z);
-            string id = p.EntityType == EntityType.Character ? c.Id : p.Id;
-            SendToPlayers(new Net_OnRotation { PlayerId = id, EntityType = p.EntityType, Rotation = World.Copy(rotation) }, s);
+            (c.Rotation.X, c.Rotation.Y, c.Rotation.Z) = (p.Rotation.X, p.Rotation.Y, p.Rotation.Z);
+            SendToPlayers(new Net_OnRotation { PlayerId = c.Id, EntityType = EntityType.Character, Rotation = World.Copy(c.Rotation) }, s);
         }
 
         private void Animate(Session s, Net_AnimationRequest p)
         {
             CharacterState c = InGame(s, "AnimationRequest");
-            if (c == null || !Enum.TryParse(p.AnimationType, out AnimationType animation))
+            if (c == null || !Enum.TryParse(p.AnimationType, out AnimationType animation) || p.EntityType != EntityType.Character)
             {
                 return;
             }
-            string id = p.Id;
-            if (p.EntityType == EntityType.Character)
-            {
-                c.AnimationType = animation;
-                id = c.Id;
-            }
-            else if (p.EntityType == EntityType.Creature && _world.FindCreature(id) is SceneCreatureState creature)
-            {
-                creature.AnimationType = animation;
-            }
-            else if (p.EntityType == EntityType.Npc && _world.FindNpc(id) is SceneNpcState npc)
-            {
-                npc.AnimationType = animation;
-            }
-            else
-            {
-                return;
-            }
-            SendToPlayers(new Net_OnAnimation { Id = id, EntityType = p.EntityType, AnimationType = animation.ToString() }, s);
+            c.AnimationType = animation;
+            SendToPlayers(new Net_OnAnimation { Id = c.Id, EntityType = EntityType.Character, AnimationType = animation.ToString() }, s);
         }
 
         /// <summary>

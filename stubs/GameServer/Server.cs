@@ -103,6 +103,7 @@ namespace Renredor.GameServer
             {
                 _net.PollEvents();
                 RespawnCreatures();
+                WalkAround();
                 Thread.Sleep(5);
             }
         }

@@ -67,6 +67,7 @@ namespace Renredor.GameServer
     {
         public string Id;
         public Npc Npc;
+        public Position Home;
         public Position Position;
         public Rotation Rotation = new Rotation();
         public AnimationType AnimationType = AnimationType.Idle;
@@ -215,7 +216,7 @@ namespace Renredor.GameServer
 
         private void AddNpc(Npc npc, Position position)
         {
-            Npcs.Add(new SceneNpcState { Id = NextId("npc"), Npc = npc, Position = position });
+            Npcs.Add(new SceneNpcState { Id = NextId("npc"), Npc = npc, Home = position, Position = Copy(position) });
         }
 
         public Account FindAccount(string id) => Accounts.FirstOrDefault(a => a.Id == id);
@@ -225,8 +226,6 @@ namespace Renredor.GameServer
         public GroundItem FindGroundItem(string id) => GroundItems.FirstOrDefault(g => g.Id == id || g.Item.ID == id);
 
         public SceneCreatureState FindCreature(string id) => Creatures.FirstOrDefault(c => c.Id == id);
-
-        public SceneNpcState FindNpc(string id) => Npcs.FirstOrDefault(n => n.Id == id);
 
         public static Position Copy(Position p) => new Position(p.X, p.Y, p.Z);
 

@@ -38,23 +38,6 @@ namespace Renredor.Tests
             return new Net_DamageRequest { Id = "test", CharacterId = target, DamageAmount = amount, DamageType = DamageType.Normal, EntityType = entityType };
         }
 
-        /// <summary>
-        /// The other player moves, turns and animates a creature or NPC through the server.
-        /// </summary>
-        private void Drive(string id, EntityType entityType)
-        {
-            _other.Send(new Net_MovementRequest { Id = id, EntityType = entityType, Position = new Position(11f, 0f, 21f) });
-            _other.Send(new Net_RotationRequest { Id = id, EntityType = entityType, Rotation = new Rotation { Y = 90f } });
-            _other.Send(new Net_AnimationRequest { Id = id, EntityType = entityType, AnimationType = "Walk" });
-        }
-
-        private void AssertDriven(GameObject entity, Func<AnimationType> animation)
-        {
-            WaitUntil(() => animation() == AnimationType.Walk, what: "the animation");
-            Assert.Equal(new Vector3(11f, 0f, 21f), entity.transform.position);
-            Assert.Equal(90f, entity.transform.eulerAngles.y, 1);
-        }
-
         private void ClickOn(GameObject target)
         {
             Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
@@ -91,41 +74,37 @@ namespace Renredor.Tests
         private string Message => Find("Canvas/Debug/Message")?.GetComponent<TMP_Text>().text;
 
         [Fact]
-        public void CreaturesFollowTheServerAndADeadOneArrivesWithItsCanvasOff()
+        public void CreaturesShowTheirModelsAndADeadOneArrivesWithItsCanvasOffAndRespawns()
         {
-            OtherPlayer().Send(Hit("creature-3", 500));
+            OtherPlayer().Send(Hit("creature-2", 500));
             _other.Until<Net_OnDamage>();
             EnterMap("Ana Luz", "Hero One");
             WaitUntil(() => Creature("creature-3") != null, what: "the creatures");
-            GameObject wolf = Creature("creature-2");
-            Assert.NotNull(wolf.transform.Find("ModelContainer/Wolf(Clone)"));
+            GameObject bear = Creature("creature-3");
+            Assert.NotNull(bear.transform.Find("ModelContainer/Bear(Clone)"));
             Assert.NotNull(Creature("creature-1").transform.Find("ModelContainer/Fire(Clone)"));
+            Assert.Equal("Bear", bear.GetComponent<CreatureName>().GetName());
+            Assert.Equal(120f, bear.GetComponentInChildren<Slider>().value);
+            Assert.True(bear.GetComponentInChildren<Canvas>().enabled);
+            GameObject deadWolf = Creature("creature-2");
+            Assert.False(deadWolf.GetComponentInChildren<Canvas>().enabled);
+            Assert.Equal(AnimationType.Dead, deadWolf.GetComponent<CreatureAnimator>().CurrentAnimation);
+
+            // The server deletes the dead wolf and creates a new one at its home.
+            Server.CreatureRespawnSeconds = 0f;
+            WaitUntil(() => Creature("creature-4") != null && deadWolf == null, what: "the respawn");
+            GameObject wolf = Creature("creature-4");
             Assert.Equal("Wolf", wolf.GetComponent<CreatureName>().GetName());
-            Assert.Equal(60f, wolf.GetComponentInChildren<Slider>().value);
+            Assert.Equal(new Vector3(10f, 0f, 22f), wolf.transform.position);
             Assert.Equal(AnimationType.Idle, wolf.GetComponent<CreatureAnimator>().CurrentAnimation);
             Assert.True(wolf.GetComponentInChildren<Canvas>().enabled);
-            GameObject deadBear = Creature("creature-3");
-            Assert.False(deadBear.GetComponentInChildren<Canvas>().enabled);
-            Assert.Equal(AnimationType.Dead, deadBear.GetComponent<CreatureAnimator>().CurrentAnimation);
-
-            Drive("creature-2", EntityType.Creature);
-            AssertDriven(wolf, () => wolf.GetComponent<CreatureAnimator>().CurrentAnimation);
-
-            // The server deletes the dead bear and creates a new one at its home.
-            Server.CreatureRespawnSeconds = 0f;
-            WaitUntil(() => Creature("creature-4") != null && deadBear == null, what: "the respawn");
-            GameObject bear = Creature("creature-4");
-            Assert.Equal("Bear", bear.GetComponent<CreatureName>().GetName());
-            Assert.Equal(new Vector3(22f, 0f, 8f), bear.transform.position);
-            Assert.True(bear.GetComponentInChildren<Canvas>().enabled);
-            Assert.Equal(120f, bear.GetComponentInChildren<Slider>().value);
+            Assert.Equal(60f, wolf.GetComponentInChildren<Slider>().value);
         }
 
         [Fact]
-        public void NpcsShowTheirGendersModelNameAndHealthAndFollowTheServer()
+        public void NpcsShowTheirGendersModelNameAndHealth()
         {
             EnterMap("Ana Luz", "Hero One");
-            OtherPlayer();
             WaitUntil(() => Npc("npc-2") != null, what: "the NPCs");
             GameObject bruno = Npc("npc-1");
             Assert.NotNull(bruno.transform.Find("ModelContainer/MaleNpc1(Clone)"));
@@ -133,9 +112,26 @@ namespace Renredor.Tests
             Assert.Equal("Elena", Npc("npc-2").GetComponent<NpcName>().GetName());
             Assert.Equal(100f, bruno.GetComponentInChildren<Slider>().value);
             Assert.Equal(AnimationType.Idle, bruno.GetComponent<NpcAnimator>().CurrentAnimation);
+        }
 
-            Drive("npc-1", EntityType.Npc);
-            AssertDriven(bruno, () => bruno.GetComponent<NpcAnimator>().CurrentAnimation);
+        [Fact]
+        public void TheServerWalksTheBearAndElenaBackAndForth()
+        {
+            EnterMap("Ana Luz", "Hero One");
+            WaitUntil(() => Creature("creature-3") != null && Npc("npc-2") != null, what: "the bear and Elena");
+            GameObject bear = Creature("creature-3"), elena = Npc("npc-2");
+            Vector3 bearWas = bear.transform.position, elenaWas = elena.transform.position;
+            WaitUntil(() => bear.GetComponent<CreatureAnimator>().CurrentAnimation == AnimationType.Walk, what: "the walk");
+            Assert.Equal(AnimationType.Walk, elena.GetComponent<NpcAnimator>().CurrentAnimation);
+            WaitUntil(() => bear.GetComponent<CreatureAnimator>().CurrentAnimation == AnimationType.Idle && bear.transform.position != bearWas, what: "the walk's end");
+            WaitUntil(() => elena.GetComponent<NpcAnimator>().CurrentAnimation == AnimationType.Idle && elena.transform.position != elenaWas, what: "Elena's walk's end");
+
+            // East to two units from home, facing east; back home, facing west.
+            bool east = bear.transform.position.x == 24f;
+            Assert.Equal(east ? new Vector3(24f, 0f, 8f) : new Vector3(22f, 0f, 8f), bear.transform.position);
+            Assert.Equal(east ? new Vector3(10f, 0f, 8f) : new Vector3(8f, 0f, 8f), elena.transform.position);
+            Assert.Equal(east ? 90f : 270f, bear.transform.eulerAngles.y, 1);
+            Assert.Equal(east ? 90f : 270f, elena.transform.eulerAngles.y, 1);
         }
 
         [Fact]
@@ -217,18 +213,20 @@ namespace Renredor.Tests
             Host.Wait(6f);
             Assert.Equal("80/100", Text("Canvas/PlayerPanel/HealthText"));
 
-            // Dead, the character is reported no more, neither when the fire reaches it nor later:
-            // the server, which prints what it ignores, hears nothing.
-            _other.Send(Hit(localId, 80, EntityType.Character));
-            WaitUntil(() => LocalPlayer.GetComponent<CharacterHealth>().Death, what: "the death");
+            // Back in, then dead in the fire: the repeat reports the character no more, and the
+            // server, which prints what it ignores, hears nothing.
+            WalkTo(19.5f, 19.5f);
+            WaitUntil(() => Text("Canvas/PlayerPanel/HealthText") == "70/100", what: "the burn on entering again");
             TextWriter console = Console.Out;
             var printed = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(printed));
             try
             {
-                _other.Send(new Net_MovementRequest { Id = "creature-1", EntityType = EntityType.Creature, Position = new Position(17f, 0f, 17f) });
-                WaitUntil(() => Logs.Contains("Log: El jugador esta muerto, no hay necesidad de informar al servidor."), what: "the fire's arrival");
-                Host.Wait(6f);
+                _other.Send(Hit(localId, 70, EntityType.Character));
+                WaitUntil(() => LocalPlayer.GetComponent<CharacterHealth>().Death, what: "the death");
+                int seen = Logs.Count;
+                WaitUntil(() => Logs.Skip(seen).Any(log => log.Contains("daño repetido al jugador " + localId)), what: "the repeat");
+                Host.Wait(0.5f);
             }
             finally
             {

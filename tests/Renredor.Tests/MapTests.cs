@@ -63,10 +63,10 @@ namespace Renredor.Tests
 
             Vector3 end = LocalPlayer.transform.position;
             Assert.True(end.x > start.x + 1f);
-            Net_OnMovement moved = _other.Until<Net_OnMovement>(() => _other.Received<Net_OnMovement>().Any(m => Mathf.Abs(m.Position.X - end.x) < 0.01f));
-            Assert.Equal(NetworkClient.Instance.LocalPlayerId, moved.PlayerId);
-            Assert.Equal(90f, _other.Until<Net_OnRotation>().Rotation.Y, 1);
-            _other.Until<Net_OnAnimation>(() => _other.Received<Net_OnAnimation>().Select(a => a.AnimationType).SequenceEqual(new[] { "Walk", "Idle" }));
+            string id = NetworkClient.Instance.LocalPlayerId;
+            _other.Until<Net_OnMovement>(() => _other.Received<Net_OnMovement>().Any(m => m.PlayerId == id && Mathf.Abs(m.Position.X - end.x) < 0.01f));
+            Assert.Equal(90f, _other.Received<Net_OnRotation>().Last(r => r.PlayerId == id).Rotation.Y, 1);
+            _other.Until<Net_OnAnimation>(() => _other.Received<Net_OnAnimation>().Where(a => a.Id == id).Select(a => a.AnimationType).SequenceEqual(new[] { "Walk", "Idle" }));
         }
 
         [Fact]
