@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Renredor.Example
@@ -83,7 +84,8 @@ namespace Renredor.Example
                         Step();
                         return "";
                     case "key":
-                        Press((KeyCode)Enum.Parse(typeof(KeyCode), rest.Trim(), true));
+                        string[] keys = rest.Trim().Split('+');
+                        Press(Enum.Parse<KeyCode>(keys[^1], true), keys.Length > 1 ? Enum.Parse<KeyCode>(keys[0], true) : KeyCode.None);
                         return "";
                     case "hold":
                         string[] hold = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -95,6 +97,13 @@ namespace Renredor.Example
                     case "mouse":
                         string[] mouse = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Input.SetMousePosition(new Vector3(Number(mouse[0]), Number(mouse[1]), 0f));
+                        Step();
+                        return "";
+                    case "drag":
+                        string[] drag = rest.Trim().Split(' ');
+                        GameObject dragged = FindOrThrow(string.Join(" ", drag.Take(drag.Length - 2)));
+                        Vector2 from = EngineHost.ScreenPointOf(dragged);
+                        EngineHost.Drag(dragged, from, from + new Vector2(Number(drag[^2]), Number(drag[^1])), 4);
                         Step();
                         return "";
                     case "click-mouse":
@@ -184,8 +193,9 @@ namespace Renredor.Example
         }
 
         /// <summary>
-        /// Every active object with its text, value, interactable flag and position; objects
-        /// outside the canvas also get their screen point, to aim the mouse at them.
+        /// Every active object with its text, value, interactable flag, position, rotation and
+        /// anchored position, and the selected one marked; objects outside the canvas also get their
+        /// screen point, to aim the mouse at them.
         /// </summary>
         public string Show()
         {
@@ -247,6 +257,21 @@ namespace Renredor.Example
                         output.Append(FormattableString.Invariant($" screen=({screen.x:0}, {screen.y:0})"));
                     }
                 }
+            }
+            else if (((RectTransform)node).anchoredPosition != Vector2.zero)
+            {
+                Vector2 anchor = ((RectTransform)node).anchoredPosition;
+                output.Append(FormattableString.Invariant($" anchor=({anchor.x:0.##}, {anchor.y:0.##})"));
+            }
+            Vector3 euler = node.eulerAngles;
+            euler = new Vector3((Mathf.Round(euler.x) + 360f) % 360f, (Mathf.Round(euler.y) + 360f) % 360f, (Mathf.Round(euler.z) + 360f) % 360f);
+            if (euler != Vector3.zero)
+            {
+                output.Append(FormattableString.Invariant($" rot=({euler.x:0}, {euler.y:0}, {euler.z:0})"));
+            }
+            if (go == EventSystem.current?.currentSelectedGameObject)
+            {
+                output.Append(" selected");
             }
             output.Append('\n');
 

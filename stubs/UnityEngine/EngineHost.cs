@@ -145,7 +145,7 @@ namespace UnityEngine
         }
 
         // The centre of a UI object on a screen-space canvas; the mouse position for anything else.
-        private static Vector2 ScreenPointOf(GameObject target)
+        public static Vector2 ScreenPointOf(GameObject target)
         {
             Canvas canvas = target.GetComponentInParent<Canvas>(true);
             if (target.transform is RectTransform rect && canvas != null && canvas.rootCanvas.renderMode != RenderMode.WorldSpace)
