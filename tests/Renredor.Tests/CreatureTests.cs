@@ -120,11 +120,11 @@ namespace Renredor.Tests
             EnterMap("Ana Luz", "Hero One");
             WaitUntil(() => Creature("creature-3") != null && Npc("npc-2") != null, what: "the bear and Elena");
             GameObject bear = Creature("creature-3"), elena = Npc("npc-2");
+            Func<AnimationType, bool> both = animation => bear.GetComponent<CreatureAnimator>().CurrentAnimation == animation && elena.GetComponent<NpcAnimator>().CurrentAnimation == animation;
+            WaitUntil(() => both(AnimationType.Idle), what: "both at rest");
             Vector3 bearWas = bear.transform.position, elenaWas = elena.transform.position;
-            WaitUntil(() => bear.GetComponent<CreatureAnimator>().CurrentAnimation == AnimationType.Walk, what: "the walk");
-            Assert.Equal(AnimationType.Walk, elena.GetComponent<NpcAnimator>().CurrentAnimation);
-            WaitUntil(() => bear.GetComponent<CreatureAnimator>().CurrentAnimation == AnimationType.Idle && bear.transform.position != bearWas, what: "the walk's end");
-            WaitUntil(() => elena.GetComponent<NpcAnimator>().CurrentAnimation == AnimationType.Idle && elena.transform.position != elenaWas, what: "Elena's walk's end");
+            WaitUntil(() => both(AnimationType.Walk), what: "the walk");
+            WaitUntil(() => both(AnimationType.Idle) && bear.transform.position != bearWas && elena.transform.position != elenaWas, what: "the walk's end");
 
             // East to two units from home, facing east; back home, facing west.
             bool east = bear.transform.position.x == 24f;
