@@ -258,10 +258,9 @@ namespace Renredor.Example
                     }
                 }
             }
-            else if (((RectTransform)node).anchoredPosition != Vector2.zero)
+            else if (node is RectTransform rect && rect.anchoredPosition != Vector2.zero)
             {
-                Vector2 anchor = ((RectTransform)node).anchoredPosition;
-                output.Append(FormattableString.Invariant($" anchor=({anchor.x:0.##}, {anchor.y:0.##})"));
+                output.Append(FormattableString.Invariant($" anchor=({rect.anchoredPosition.x:0.##}, {rect.anchoredPosition.y:0.##})"));
             }
             Vector3 euler = node.eulerAngles;
             euler = new Vector3((Mathf.Round(euler.x) + 360f) % 360f, (Mathf.Round(euler.y) + 360f) % 360f, (Mathf.Round(euler.z) + 360f) % 360f);
