@@ -187,7 +187,7 @@ public class CharacterCreationManager : MonoBehaviour
         // Lowering first matters, because ToTitleCase leaves all-uppercase words unchanged, so
         // "MARIA" would stay "MARIA". The fixed en-US culture keeps the casing the same on every
         // device.
-        _username = textInfo.ToTitleCase(_username.ToLower());
+        _username = textInfo.ToTitleCase(textInfo.ToLower(_username));
 
         // If the first character is a space, remove it
         if (_username.Length > 0 && _username[0] == ' ')
@@ -235,7 +235,7 @@ public class CharacterCreationManager : MonoBehaviour
     private void UpdateCreateButtonInteractable()
     {
         bool valid = AreInputFieldsValid();
-        EnableCreateButton(valid);
+        EnableCreateButton(valid && !_loadingUI.activeSelf);
     }
 
     /// <summary>

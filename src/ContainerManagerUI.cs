@@ -319,7 +319,7 @@ public class ContainerManagerUI : MonoBehaviour
     private void SlotInteractionResponse(string containerItemId, InteractionType interactionType, int index)
     {
         Debug.Log($"Escuchando ContainerManagerUI containerItemId: {containerItemId}, interactionType: {interactionType.ToString()}, index: {index}.");
-        Debug.Log($"verificando item: {ContainerManager.Instance.ContainerSlots[containerItemId][index]}.");
+        Debug.Log($"verificando item: {ContainerManager.Instance.ContainerSlots.GetValueOrDefault(containerItemId)?[index]}.");
 
         if (!ContainerManager.Instance.ContainerSlots.ContainsKey(containerItemId) || ContainerManager.Instance.ContainerSlots[containerItemId][index] == null)
         {

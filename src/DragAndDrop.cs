@@ -20,7 +20,7 @@ public class DragAndDrop : MonoBehaviour, IDragHandler, IEndDragHandler
         // Move at a visually consistent pace regardless of Canvas scale.
         Vector2 newPosition =
             rectTransform.anchoredPosition +
-            eventData.delta / (Vector2)canvasGroup.transform.localScale;
+            eventData.delta / rectTransform.root.GetComponent<Canvas>().scaleFactor;
 
         // The clamp treats the root canvas as centred on this panel's anchor with a centred pivot;
         // the range is half the canvas size minus half the panel size.

@@ -14,8 +14,8 @@ public class ExperiencePotionItem : Item
         // value.
         if (Inventory.Instance.Character.CharacterExperience.CanGainExperience)
         {
-            Inventory.Instance.Character.CharacterMana.IncreaseMana(ExperienceAmount);
-            DebugManager.Instance.ShowMessage(string.Format("Used 1 {0} successfully. Restored {1} mana points.", Name, ExperienceAmount));
+            Inventory.Instance.Character.CharacterExperience.AddExperience(ExperienceAmount);
+            DebugManager.Instance.ShowMessage(string.Format("Used 1 {0} successfully. Gained {1} experience points.", Name, ExperienceAmount));
             return true;
         }
         return false;

@@ -1,4 +1,3 @@
-using System;
 using LiteNetLib.Utils;
 using UnityEngine;
 
@@ -32,22 +31,6 @@ public class Item : ScriptableObject
     {
         Debug.Log("Unequipping " + Name);
         return true;
-    }
-
-    /// <summary>
-    /// Empties whichever container slot holds this very instance.
-    /// </summary>
-    public void RemoveFromInventory()
-    {
-        foreach (var container in ContainerManager.Instance.ContainerSlots)
-        {
-            int slotIndex = Array.IndexOf(container.Value, this);
-            if (slotIndex >= 0)
-            {
-                ContainerManager.Instance.RemoveItem(container.Key, this, slotIndex);
-                return;
-            }
-        }
     }
 
     /// <summary>

@@ -119,7 +119,10 @@ public class ItemManager : MonoBehaviour
             {
                 // El objeto en _itemInstances no está en el mensaje, lo destruimos
                 Debug.Log("***Destroying item instance for item name: " + itemName);
-                Destroy(_itemInstances[itemName].gameObject);
+                if (_itemInstances[itemName] != null)
+                {
+                    Destroy(_itemInstances[itemName].gameObject);
+                }
                 itemsToRemove.Add(itemName); // Marcar para eliminación del diccionario
             }
         }

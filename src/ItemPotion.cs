@@ -16,9 +16,7 @@ public class ItemPotion : Item
             DebugManager.Instance.ShowMessage(string.Format("Used 1 {0} successfully. Restored {1} health points.", Name, HealthAmount));
             return true;
         }
-        // When healing is not possible, the item is removed from the inventory before false is
-        // returned.
-        RemoveFromInventory();
+        DebugManager.Instance.ShowMessage("Can not use 1 " + Name + " successfully.");
         return false;
         
     }

@@ -368,8 +368,10 @@ public class PlayersManager : MonoBehaviour
         if (IsLocalPlayer(message.PlayerId))
         {
             Debug.Log($"IF" );
-            // Indexes without a HasPlayerInstance check, so damage that reaches the local player
-            // before its instance exists throws KeyNotFoundException.
+            if (!HasPlayerInstance(message.PlayerId))
+            {
+                return;
+            }
             _playerInstances[message.PlayerId].GetComponent<CharacterHealth>().TakeDamage1( message.DamageAmount);
         }
         else
@@ -454,6 +456,10 @@ public class PlayersManager : MonoBehaviour
         if (player.Id != NetworkClient.Instance.LocalPlayerId)
         {
             var playerInstance = _playerInstances[player.Id];
+            if (playerInstance == null)
+            {
+                return;
+            }
             playerInstance?.GetComponent<CharacterHealth>().SetHealth(player.Health.CurrentHealth, player.Health.MaxHealth);
             Vector3 position = new Vector3(player.Position.X, player.Position.Y, player.Position.Z);
             var playerMovement = playerInstance.GetComponent<PlayerMovement>();
@@ -479,9 +485,9 @@ public class PlayersManager : MonoBehaviour
 
     
     /// <summary>
-    /// Builds a character from a status entry and registers it only at the end; any earlier return
-    /// logs an error and leaves the instantiated object in the scene without registering it, so the
-    /// next status message creates it again.
+    /// Builds a character from a status entry and registers it only at the end; a missing component
+    /// logs an error and destroys the instantiated object, so the next status message builds it
+    /// again.
     /// </summary>
     void CreatePlayerInstance(PlayerNetDto player)
     {
@@ -524,6 +530,7 @@ public class PlayersManager : MonoBehaviour
         if (healthComponent == null)
         {
             Debug.LogError("No se pudo encontrar el componente PlayerHealth en la instancia del jugador.");
+            Destroy(playerRowPrefab.gameObject);
             return;
         }
 
@@ -532,6 +539,7 @@ public class PlayersManager : MonoBehaviour
         if (animator == null)
         {
             Debug.LogError("No se pudo encontrar el componente PlayerAnimator en la instancia del jugador.");
+            Destroy(playerRowPrefab.gameObject);
             return;
         }
 
@@ -551,6 +559,7 @@ public class PlayersManager : MonoBehaviour
         if (manaComponent == null)
         {
             Debug.LogError("No se pudo encontrar el componente CharacterMana en la instancia del jugador.");
+            Destroy(playerRowPrefab.gameObject);
             return;
         }
         manaComponent.SetMana(player.Mana.CurrentMana, player.Mana.MaxMana);
@@ -562,6 +571,7 @@ public class PlayersManager : MonoBehaviour
         if (playerName == null)
         {
             Debug.LogError("No se pudo encontrar el componente CharacterName en la instancia del jugador.");
+            Destroy(playerRowPrefab.gameObject);
             return;
         }
         playerName.SetName(player.Name);
@@ -570,6 +580,7 @@ public class PlayersManager : MonoBehaviour
         if (experienceComponent == null)
         {
             Debug.LogError("No se pudo encontrar el componente CharacterExperience en la instancia del jugador.");
+            Destroy(playerRowPrefab.gameObject);
             return;
         }
         experienceComponent.SetExperience(player.Experience);
@@ -578,10 +589,10 @@ public class PlayersManager : MonoBehaviour
         
          var speedComponent = playerRowPrefab?.GetComponent<PlayerMovement>();
         
-        speedComponent.SetSpeed((float)player.Speed.CurrentSpeed);
+        if (speedComponent != null)
+            speedComponent.SetSpeed((float)player.Speed.CurrentSpeed);
 
-        // Parenting under the container runs after all the components are configured, so a failed
-        // lookup above leaves the object at the scene root.
+        // Parenting under the container runs after all the components are configured.
         playerRowPrefab.transform.parent = _topPlayersContainer.transform;
         _playerInstances[player.Id] = playerRowPrefab;
 
@@ -630,7 +641,8 @@ public class PlayersManager : MonoBehaviour
             {
                 Debug.Log("***Destroying player instance for username: " + username);
 
-                Destroy(_playerInstances[username].gameObject);
+                if (_playerInstances[username] != null)
+                    Destroy(_playerInstances[username].gameObject);
                 keysToRemove.Add(username);
             }
         }

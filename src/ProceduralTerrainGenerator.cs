@@ -40,11 +40,11 @@ public class ProceduralTerrainGenerator : MonoBehaviour
                 if (Random.value < mountainDensity)
                 {
                     // The integer max is exclusive, so +1 makes maxMountainHeight reachable;
-                    // height / 2 is integer division, so 3 gives y 1.
+                    // the centre sits at half the height, so 3 gives y 1.5.
                     int height = Random.Range(minMountainHeight, maxMountainHeight + 1);
-                    GameObject mountain = Instantiate(mountainType, new Vector3(x, height / 2, z), Quaternion.identity);
+                    GameObject mountain = Instantiate(mountainType, new Vector3(x, height / 2f, z), Quaternion.identity);
                     mountain.transform.localScale = new Vector3(1f, height, 1f);
-                    mountain.transform.position = new Vector3(x, height / 2, z);
+                    mountain.transform.position = new Vector3(x, height / 2f, z);
                     mountain.transform.parent = transform;
                 }
 

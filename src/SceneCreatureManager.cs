@@ -143,17 +143,23 @@ public class SceneCreatureManager : MonoBehaviour
             creaturePrefab = FindPrefabInList(_sceneCreatureDefaultPrefabs, creature.Creature.Name);
         }
 
+        if (creaturePrefab == null)
+        {
+            Debug.LogError("No se encontró el modelo del creature: " + creature.Creature.Name);
+            return;
+        }
+
         Vector3 position = new Vector3(creature.Position.X, creature.Position.Y, creature.Position.Z);
         Quaternion rotation = Quaternion.Euler(creature.Rotation.X, creature.Rotation.Y, creature.Rotation.Z);
         // Every creature shares one base prefab; the model chosen above is placed under its
         // "ModelContainer" child.
         CreatureId creatureInstance = Instantiate(_sceneCreaturePrefab, position, rotation)?.GetComponent<CreatureId>();
-        creatureInstance.transform.parent = _sceneCreaturesContainer.transform;
         if (creatureInstance == null)
         {
             Debug.LogError("No se pudo instanciar el prefab del creature.");
             return;
         }
+        creatureInstance.transform.parent = _sceneCreaturesContainer.transform;
         GameObject container = creatureInstance?.transform.Find("ModelContainer").gameObject;
         Instantiate(creaturePrefab, container.transform);
         creatureInstance.SetCreatureId(creature.Id);
@@ -351,9 +357,13 @@ public class SceneCreatureManager : MonoBehaviour
             Debug.LogWarning($"No continuamos porque Estamos en Creature y el mensaje es: {message.EntityType}");
             return;
         }
-        // The indexer throws KeyNotFoundException for an id that is not tracked; the damage is
-        // always attributed to a player source.
-        _sceneCreatureInstances[message.PlayerId]?.GetComponent<CreatureHealth>().TakeDamage(message.DamageAmount, DamageSource.Player);
+        // An id that is not tracked is ignored; the damage is always attributed to a player source.
+        _sceneCreatureInstances.TryGetValue(message.PlayerId, out CreatureId creature);
+        if (creature == null)
+        {
+            return;
+        }
+        creature.GetComponent<CreatureHealth>().TakeDamage(message.DamageAmount, DamageSource.Player);
         Debug.LogWarning("SE HA ACTUALIZADO LA SANGRE DE CREATURE");
     }
 

@@ -223,7 +223,7 @@ public class SceneItemManager : MonoBehaviour
                 weaponItem.EquipmentSlot = (EquipmentSlot)((item.Item as WeaponItem)?.EquipmentSlot ?? EquipmentSlot.Weapon);
                 weaponItem.Damage = (item.Item as WeaponItem)?.Damage ?? -1;
                 weaponItem.WeaponType = (WeaponType)((item.Item as WeaponItem)?.WeaponType ?? 0);
-                weaponItem.ProjectilePrefab = Resources.Load<Projectile>((item.Item as WeaponItem).ProjectilePrefab?.name);
+                weaponItem.ProjectilePrefab = Resources.Load<Projectile>((item.Item as WeaponItem)?.ProjectilePrefab?.name);
                 weaponItem.ManaRequired = (item.Item as WeaponItem)?.ManaRequired ?? -1;
                 weaponItem.Range = (item.Item as WeaponItem)?.Range ?? -1f;
                 inventoryItem = weaponItem;
@@ -282,7 +282,7 @@ public class SceneItemManager : MonoBehaviour
                 containerItem.SlotQuantity = (item.Item as ContainerItem)?.SlotQuantity ?? -1;
                 // When no item array arrives, one is allocated with SlotQuantity empty slots. For
                 // example, a SlotQuantity of 4 gives four null entries.
-                containerItem.Items = (item.Item as ContainerItem)?.Items ?? new Item[containerItem.SlotQuantity];
+                containerItem.Items = (item.Item as ContainerItem)?.Items ?? new Item[Math.Max(containerItem.SlotQuantity, 0)];
                 inventoryItem = containerItem;
 
                 prefabToInstantiate = FindPrefabInList(_sceneItemSwordsPrefabs, item.Item.ItemCode);
@@ -292,7 +292,7 @@ public class SceneItemManager : MonoBehaviour
                     $"DamageModifier: {containerItem.DamageModifier}, " +
                     $"SlotQuiantity: {containerItem.SlotQuantity}, " +
                     $"SlotItemsSize: {containerItem.Items.Length}, " +
-                    $"[2]: {containerItem?.Items[2]?.Name}.");
+                    $"[2]: {containerItem.Items.ElementAtOrDefault(2)?.Name}.");
                 for (int i = 0; i < containerItem.Items.Length; i++)
                 {
                     Debug.LogWarning($"containerItem A containerItem [{i}]: {containerItem.Items[i]?.Name}.");
@@ -338,9 +338,8 @@ public class SceneItemManager : MonoBehaviour
                 break;
         }
 
-        // This checks only the shared container prefab. The per-item visual found by the switch is
-        // a separate prefab.
-        if (_sceneItemPrefab == null)
+        // Both the shared container prefab and the per-item visual found by the switch are needed.
+        if (_sceneItemPrefab == null || prefabToInstantiate == null)
         {
             Debug.LogError("Prefab not found for item code: " + item.Item.ItemCode);
             return;
@@ -351,12 +350,12 @@ public class SceneItemManager : MonoBehaviour
         // turned 90 degrees on Y.
         Quaternion rotation = Quaternion.Euler(0, 0, 0);
         ItemId itemId = Instantiate(_sceneItemPrefab, position, rotation)?.GetComponent<ItemId>();
-        itemId.transform.parent = _sceneItemsContainer.transform;
         if (itemId == null)
         {
             Debug.LogError("No se pudo instanciar el prefab del item.");
             return;
         }
+        itemId.transform.parent = _sceneItemsContainer.transform;
         // The shared scene item prefab must have a direct child named "ModelContainer", which is
         // the parent for the per-item visual.
         GameObject model = itemId?.transform.Find("ModelContainer").gameObject;
@@ -426,7 +425,10 @@ public class SceneItemManager : MonoBehaviour
             if (!message.ItemList.Any(i => i.Id == itemName))
             {
                 Debug.Log("***Destroying item instance for item name: " + itemName);
-                Destroy(_itemInstances[itemName].gameObject);
+                if (_itemInstances[itemName] != null)
+                {
+                    Destroy(_itemInstances[itemName].gameObject);
+                }
                 itemsToRemove.Add(itemName);
             }
         }

@@ -5,6 +5,7 @@ using NetworkShared.Packets.ServerClient;
 using Networkshared.Packets.ClientServer;
 using Networkshared.Packets.ServerClient;
 using Renredor.Client.Data;
+using Renredor.Client.PacketHandlers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -112,6 +113,21 @@ namespace Renredor.Tests
             Assert.Equal("Elena", Npc("npc-2").GetComponent<NpcName>().GetName());
             Assert.Equal(100f, bruno.GetComponentInChildren<Slider>().value);
             Assert.Equal(AnimationType.Idle, bruno.GetComponent<NpcAnimator>().CurrentAnimation);
+        }
+
+        [Fact]
+        public void ACreatureWithoutAModelAndDamageForAnUnknownIdAreIgnored()
+        {
+            EnterMap("Ana Luz", "Hero One");
+            WaitUntil(() => Creature("creature-3") != null, what: "the creatures");
+            int creatures = Find("SceneCreatures").transform.childCount;
+            var dragon = new SceneCreatureNetDto { Id = "creature-9", CreatureId = "dragon", Position = new Position(5f, 0f, 5f), Rotation = new Rotation(), Health = new Health(50, 50), Creature = new Creature { Id = "dragon", Name = "Dragon", Description = "" } };
+
+            new OnCreateSceneCreatureHandler().Handle(new Net_OnCreateSceneCreature { SceneCreature = dragon }, 0);
+            new OnDamageHandler().Handle(new Net_OnDamage { PlayerId = "creature-9", DamageAmount = 5, EntityType = EntityType.Creature, Health = new Health(45, 50) }, 0);
+            Host.Step();
+            Assert.Equal(creatures, Find("SceneCreatures").transform.childCount);
+            Assert.Null(Creature("creature-9"));
         }
 
         [Fact]

@@ -34,9 +34,9 @@ namespace Renredor.Tests
                 int height = (int)block.localScale.y;
                 if (block.name == "Mountain(Clone)")
                 {
-                    // Integer division: a mountain of height h stands at y h / 2.
+                    // A mountain of height h has its centre at y h / 2.
                     Assert.InRange(height, 1, 3);
-                    Assert.Equal(height / 2, block.position.y);
+                    Assert.Equal(height / 2f, block.position.y);
                 }
                 else
                 {

@@ -299,6 +299,23 @@ namespace Renredor.Tests
         }
 
         [Fact]
+        public void AStatusBuildsPlainItemsByTheirCodeAndSkipsAnUnknownCode()
+        {
+            EnterMap("Ana Luz", "Hero One");
+            WaitUntil(() => OnGround.Length == 6, what: "the items on the ground");
+            SceneItemNetDto Plain(string code) => new SceneItemNetDto { Id = "plain-" + code, Quantity = 1, Position = new Position(5f, 0f, 5f), Item = new Item { ID = code, ItemCode = code, Name = code, Icon = Resources.Load<Sprite>(code), Description = "" } };
+            var status = new Net_OnSceneItemStatus { ItemList = new[] { Plain("Container"), Plain("WoodenSword"), Plain("Rock") } };
+
+            // A second status must not add another copy of anything.
+            new OnSceneItemStatusHandler().Handle(status, 0);
+            new OnSceneItemStatusHandler().Handle(status, 0);
+            Host.Step();
+            Assert.Equal(new[] { "Container", "WoodenSword" }, OnGround.Select(i => i.InventoryItem.ItemCode));
+            Assert.Equal(2, Find("SceneItems").transform.childCount);
+            Assert.Empty(((ContainerItem)Ground("Container").InventoryItem).Items);
+        }
+
+        [Fact]
         public void DraggingTheBackpackWindowMovesItWithinTheCanvas()
         {
             EnterMap("Ana Luz", "Hero One");
@@ -308,6 +325,12 @@ namespace Renredor.Tests
 
             EngineHost.Drag(Find(Window + "/Container/Title - TMP"), new Vector2(960f, 540f), new Vector2(1060f, 490f), 4);
             Assert.Equal(start + new Vector2(100f, -50f), window.anchoredPosition);
+            // On a canvas scaled by two, the same pointer move is half as many canvas units.
+            var scaler = Find("Canvas").GetComponent<CanvasScaler>();
+            scaler.scaleFactor = 2f;
+            EngineHost.Drag(Find(Window), new Vector2(960f, 540f), new Vector2(1060f, 590f), 4);
+            Assert.Equal(start + new Vector2(150f, -25f), window.anchoredPosition);
+            scaler.scaleFactor = 1f;
             // The canvas is 1920 by 1080 and the window 320 by 400.
             EngineHost.Drag(Find(Window), new Vector2(960f, 540f), new Vector2(-3000f, 3000f), 4);
             Assert.Equal(new Vector2(-800f, 340f), window.anchoredPosition);
