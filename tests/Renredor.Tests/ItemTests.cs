@@ -325,7 +325,7 @@ namespace Renredor.Tests
 
             EngineHost.Drag(Find(Window + "/Container/Title - TMP"), new Vector2(960f, 540f), new Vector2(1060f, 490f), 4);
             Assert.Equal(start + new Vector2(100f, -50f), window.anchoredPosition);
-            // On a canvas scaled by two, the same pointer move is half as many canvas units.
+            // On a canvas scaled by two, a pointer move of 100 by 50 pixels is 50 by 25 canvas units.
             var scaler = Find("Canvas").GetComponent<CanvasScaler>();
             scaler.scaleFactor = 2f;
             EngineHost.Drag(Find(Window), new Vector2(960f, 540f), new Vector2(1060f, 590f), 4);
